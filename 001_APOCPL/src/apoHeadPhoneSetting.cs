@@ -34,7 +34,7 @@ namespace APO_CPL
             Name = "HeadPhoneSetting";
             m_UIFileName = "apoHeadPhoneSetting.xaml";
             m_DataFlow = EDataFlow.eRender;
-            m_JackType = FormFactor.ePhoneLine;
+            m_JackType = FormFactor.Headphone;
 
             m_PropertySet = new Dictionary<int, ISkinUIElement.ProfilePropertySet>();
             // The amplifier property is registered as UInt16 with default 2. GetUIValue reads it

@@ -17,7 +17,7 @@ namespace APO_CPL
 		{
 			base.Name = "HeadPhoneXearSurround";
 			base.m_UIFileName = "apoHeadPhoneXearSurround.xaml";
-			this.m_DataFlow = EDataFlow.ONLY_RENDER;
+			this.m_DataFlow = EDataFlow.eRender;
 			this.m_JackType = FormFactor.Headphone;
 			base.m_PropertySet = new Dictionary<int, ProfilePropertySet>();
 			base.m_PropertySet.Add(0, new ProfilePropertySet("Enable_CONLAB_HPSPK_LFX", string.Empty, typeof(uint), 0u, string.Empty, null));
@@ -47,9 +47,6 @@ namespace APO_CPL
 			// The stored value is used directly as an array index, so it must be 0 (speaker) or 1
 			// (headphone); any other value throws.
 			this.m_XearEffectSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = new bool?(true);
-			// Overrides the stored mode: whatever index line 49 checked, headphone mode (index 1)
-			// always ends up selected on screen.
-			this.m_XearEffectSelector[1].IsChecked = new bool?(true);
 			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[2].Name, null, ref obj, typeof(uint), 0u, true);
 			// The stored room size indexes a four-button array and must be 0 to 3, mapping L, M,
 			// S, A in that order.

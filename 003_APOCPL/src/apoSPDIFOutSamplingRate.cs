@@ -119,7 +119,7 @@ namespace APO_CPL
                 // The encoding-mode support probing here repeats what FormatSupportCheck just did.
                 // Each button and its canvas start hidden and disabled, and are shown only when
                 // the device reports support and the read succeeds.
-                ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, out oValue, typeof(UInt32));
+                ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, ref oValue, typeof(UInt32));
                 m_BtnDDL.IsEnabled = false;
                 m_BtnDDL.IsChecked = false;
                 // Index 1 of m_DCanvasFrequency is the Dolby Digital Live canvas and index 0 is
@@ -135,7 +135,7 @@ namespace APO_CPL
                         m_DCanvasFrequency[1].Height = 25;
                         m_DCanvasFrequency[1].Width = 150;
                         m_DCanvasFrequency[1].Visibility = Visibility.Visible;
-                        ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, out oValue, typeof(UInt32));
+                        ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
                         if (ibRtn == 0)
                         {
                             m_BtnDDL.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -143,7 +143,7 @@ namespace APO_CPL
                     }
                 }
 
-                ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, out oValue, typeof(UInt32));
+                ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, ref oValue, typeof(UInt32));
                 m_BtnDTS.IsEnabled = false;
                 m_BtnDTS.IsChecked = false;
                 m_DCanvasFrequency[0].Height = 0;
@@ -157,7 +157,7 @@ namespace APO_CPL
                         m_DCanvasFrequency[0].Height = 25;
                         m_DCanvasFrequency[0].Width = 150;
                         m_DCanvasFrequency[0].Visibility = Visibility.Visible;
-                        ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, out oValue, typeof(UInt32));
+                        ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
                         if (ibRtn == 0)
                         {
                             m_BtnDTS.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -203,7 +203,7 @@ namespace APO_CPL
             {
                 if (m_BtnDDL.IsEnabled.Equals(true))
                 {
-                    ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, out oValue, typeof(UInt32));
+                    ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
                     if (ibRtn == 0)
                     {
                         m_BtnDDL.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -211,7 +211,7 @@ namespace APO_CPL
                 }
                 if (m_BtnDTS.IsEnabled.Equals(true))
                 {
-                    ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, out oValue, typeof(UInt32));
+                    ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
                     if (ibRtn == 0)
                     {
                         m_BtnDTS.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -240,7 +240,7 @@ namespace APO_CPL
                                             , new object[] { (UInt16)2
                                                            , Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat)
                                                            , SampleRate}
-                                            , out oSupport
+                                            , ref oSupport
                                             , typeof(Int32), 0, false);
                 m_CanvasBitDepth[i].Height = 0;
                 m_CanvasBitDepth[i].Width = 0;
@@ -299,7 +299,7 @@ namespace APO_CPL
                                                             , BitDepth
                                                             , Convert.ToUInt32(m_BtnFrequency[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat)
                                              }
-                                             , out oSupport
+                                             , ref oSupport
                                              , typeof(Int32), 0, false);
                 // The canvas is hidden and zero-sized before the try block, so if the conversion
                 // throws the rate still ends up hidden.
@@ -395,7 +395,7 @@ namespace APO_CPL
             int ibRtn = 0;
             object oValue = null;
             bool formerOneIsChecked = false;
-            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, out oValue, typeof(UInt32));
+            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
             if (ibRtn == 0)
             {
                 formerOneIsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -425,7 +425,7 @@ namespace APO_CPL
             int ibRtn = 0;
             object oValue = null;
             bool formerOneIsChecked = false;
-            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, out oValue, typeof(UInt32));
+            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
             if (ibRtn == 0)
             {
                 formerOneIsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -457,7 +457,7 @@ namespace APO_CPL
         {
             int ibRtn = 0;
             object oValue = null;
-            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, out oValue, typeof(UInt32));
+            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, ref oValue, typeof(UInt32));
             m_BtnDDL.IsEnabled = false;
             m_BtnDDL.IsChecked = false;
             m_DCanvasFrequency[1].Height = 0;
@@ -474,7 +474,7 @@ namespace APO_CPL
                 }
             }
 
-            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, out oValue, typeof(UInt32));
+            ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, ref oValue, typeof(UInt32));
             m_BtnDTS.IsEnabled = false;
             m_BtnDTS.IsChecked = false;
             m_DCanvasFrequency[0].Height = 0;
@@ -583,8 +583,8 @@ namespace APO_CPL
                 // An empty Args attribute means the property takes no index, so null is passed
                 // instead of a one-element array.
                 Object[] index = (sArgs[iEnabledIndex].Equals("")) ? null : new Object[] { Convert.ChangeType(sArgs[iEnabledIndex], aType, GlobalClass.NumberFormatBy_enUS.NumberFormat) };
-                Object oValue;
-                int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[iEnabledIndex], null, out oValue, vType);
+                Object oValue = null;
+                int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[iEnabledIndex], null, ref oValue, vType);
                 if (ibRtn == 0)
                 {
                     // Both sides go through Convert.ChangeType to the profile's value type, so a
@@ -607,8 +607,8 @@ namespace APO_CPL
                     Type vType = Type.GetType(sValueType[i]);
                     Type aType = Type.GetType(sArgsType[i]);
                     Object[] index = (sArgs[i].Equals("")) ? null : new Object[] { Convert.ChangeType(sArgs[i], aType, GlobalClass.NumberFormatBy_enUS.NumberFormat) };
-                    Object oValue;
-                    int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[i], null, out oValue, vType);
+                    Object oValue = null;
+                    int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[i], null, ref oValue, vType);
                     if (ibRtn == 0)
                     {
                         if (!Convert.ChangeType(sValue[i], vType, GlobalClass.NumberFormatBy_enUS.NumberFormat).Equals(Convert.ChangeType(oValue, vType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using CustomCharTable;
 
 namespace APO_CPL
 {

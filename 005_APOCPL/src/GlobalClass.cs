@@ -70,6 +70,12 @@ namespace APO_CPL
         public const Int32 CB_COMPONENTTYPE_PLAYWAVE_COMPLETE = 8;
         public const Int32 CB_COMPONENTTYPE_AMPLIFIER = 9;
 
+        // Test sound status, as the component type of the news that a test sound finished
+        public enum eTestSoundQueryStatus
+        {
+            AUDCLNT_ENDPOINT_PLAY_STATUS_STOPPED = CB_COMPONENTTYPE_PLAYWAVE_COMPLETE
+        }
+
         //
         // For Event, defined in design step:
         //
@@ -238,7 +244,7 @@ namespace APO_CPL
         /// <param name="DefaultValue">The value will be used when get property fail</param>
         /// <param name="InitValue">If need to be set by DefaultValue when get fail</param>
         /// <returns>The error code about get property value action</returns>
-        public static int GetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object[] ExtraData, ref object Value, Type type, Object DefaultValue, Boolean InitValue)
+        public static int GetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object[] ExtraData, ref object Value, Type type, Object DefaultValue, Boolean InitValue = false)
         {
             int ret = 0;
             IntPtr CurrentBuffer = IntPtr.Zero;
@@ -298,7 +304,7 @@ namespace APO_CPL
         /// <param name="ExtraData">For speical cace that need additional information.</param>
         /// <param name="Value">The value from panel</param>
         /// <returns>The error code about set property value action</returns>
-        public static int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, Object Value, object[] ExtraData)
+        public static int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, Object Value, object[] ExtraData = null)
         {
             int ret = 0;
             PropertyValue.DeviceInfo = DevInfo;

@@ -23,7 +23,7 @@ namespace APO_CPL
             Name = "SpeakerKaraoke";
             m_UIFileName = "apoSpeakerKaraoke.xaml";
 
-            m_DataFlow = EDataFlow.eRen;
+            m_DataFlow = EDataFlow.eRender;
             m_JackType = FormFactor.Speakers;
 
             // The keys 0 to 3 index the stored properties. The defaults match those used in
