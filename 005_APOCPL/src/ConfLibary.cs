@@ -207,13 +207,13 @@ namespace APO_CPL
             {
                 // xp  major = 5, minor = 1
                 // xp64 major = 5, minor = 2
-                strLibPath = Directory.GetCurrentDirectory() + "\\conf\\xp\\osConfLib.dll";
+                strLibPath = AppDomain.CurrentDomain.BaseDirectory + "conf\\xp\\osConfLib.dll";
 
             }
             else if (os.Version.Major == 6)
             {
                 // vista   major = 6
-                strLibPath = Directory.GetCurrentDirectory() + "\\conf\\vista\\osConfLib.dll";
+                strLibPath = AppDomain.CurrentDomain.BaseDirectory + "conf\\vista\\osConfLib.dll";
             }
             else
             {
@@ -537,9 +537,9 @@ namespace APO_CPL
                     case "Int16":
                     case "UInt16":
                         short[] ts = new short[1];
-                        // UInt16 and UInt32 values above the signed range throw OverflowException
-                        // in these Convert calls.
-                        ts[0] = Convert.ToInt16(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                        // Unsigned values above the signed range keep their bits: they are widened,
+                        // then cut to the element's width.
+                        ts[0] = unchecked((short)Convert.ToInt32(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat));
                         Marshal.Copy(ts, 0, pointer, (int)(UInt32)1);
 
                         ts = null;
@@ -548,7 +548,7 @@ namespace APO_CPL
                     case "Int32":
                     case "UInt32":
                         int[] ti = new int[1];
-                        ti[0] = Convert.ToInt32(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                        ti[0] = unchecked((int)Convert.ToInt64(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat));
                         Marshal.Copy(ti, 0, pointer, (int)(UInt32)1);
 
                         ti = null;
@@ -563,7 +563,7 @@ namespace APO_CPL
                     case "Int64":
                     case "UInt64":
                         long[] tl = new long[1];
-                        tl[0] = Convert.ToInt64(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                        tl[0] = (T.Name == "UInt64") ? unchecked((long)(UInt64)ObjectList[curptr]) : Convert.ToInt64(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
                         Marshal.Copy(tl, 0, pointer, (int)(UInt32)1);
 
                         tl = null;
@@ -592,9 +592,8 @@ namespace APO_CPL
                     cursize = (((string)ObjectList[curptr]).Length + 1) * 2;
                 }
 
-                // Advances by the element's byte size. The pointer goes through int and uint,
-                // which truncates 64-bit addresses.
-                pointer = (IntPtr)((uint)(int)pointer + ((uint)cursize));
+                // Advances by the element's byte size.
+                pointer = IntPtr.Add(pointer, cursize);
 
                 curptr++;
 
@@ -603,7 +602,7 @@ namespace APO_CPL
 
             // Restores pointer to the buffer start. The field passed by ref must point at the
             // start again before the native call reads it.
-            pointer = (IntPtr)((uint)(int)pointer - ((uint)totalsize));
+            pointer = IntPtr.Subtract(pointer, totalsize);
 
             return GlobalClass.ACL_ERROR_NO_ERROR;
         }
@@ -637,11 +636,8 @@ namespace APO_CPL
 
         public override Int32 RegisterCallbackFunction(pRegCallbackRoutine RegCallbackRoutine, IntPtr hWnd)
         {
-            // The native result is discarded, so success is always reported. The caller must keep
-            // RegCallbackRoutine alive for as long as native code may invoke it.
-            m_osRegisterCallbackFunction(RegCallbackRoutine, hWnd);
-
-            return GlobalClass.ACL_ERROR_NO_ERROR;
+            // The caller must keep RegCallbackRoutine alive for as long as native code may invoke it.
+            return m_osRegisterCallbackFunction(RegCallbackRoutine, hWnd);
         }
 
         public override Int32 PlayTestSound(string wFileName, uint ChannelMask, DEVICEINFO DevInfo)
