@@ -255,6 +255,7 @@ namespace APO_CPL
                         m_CanvasBitDepth[i].Height = 25;
                         m_CanvasBitDepth[i].Width = 120;
                         m_CanvasBitDepth[i].Visibility = Visibility.Visible;
+                        m_IMGBits[i].Visibility = Visibility.Visible;
                     }
                     else
                     { 
