@@ -202,7 +202,8 @@ namespace APO_CPL
             IntPtr funcAddr = IntPtr.Zero;
 
             // Only major version 5 with minor 1 or higher, or major version 6, is accepted. Every
-            // other version returns -1, so the constructor leaves m_isInit false.
+            // other version returns ACL_ERROR_NOT_SUPPORT, so the constructor leaves m_isInit
+            // false.
             if (os.Version.Major == 5 && os.Version.Minor >= 1)
             {
                 // xp  major = 5, minor = 1
@@ -218,12 +219,12 @@ namespace APO_CPL
             else
             {
                 // OS NOT SUPPORT
-                return -1;
+                return GlobalClass.ACL_ERROR_NOT_SUPPORT;
             }
 
             if (strLibPath == null)
             {
-                return -1;
+                return GlobalClass.ACL_ERROR_NOT_SUPPORT;
             }
 
             hSubConDll = LoadLibrary(strLibPath);

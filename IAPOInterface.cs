@@ -51,7 +51,7 @@ namespace APO_CPL
                 Object value = Convert.ChangeType(node.Attributes.GetNamedItem("Value").Value, vType, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 Object oValue = null;
                 int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName, index, ref oValue, vType);
-                if (ibRtn == 0 && !value.Equals(Convert.ChangeType(oValue, vType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))
+                if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR && !value.Equals(Convert.ChangeType(oValue, vType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))
                 {
                     GlobalClass.SetPropertyValue(EndpointObject.DevInfo, sName, value, index);
                 }

@@ -114,10 +114,10 @@ namespace APO_CPL
                 return;
             }
 
-            // Status -1, or a stop with nothing left to play, ends the test. It clears the queue
-            // and all channel selections.
+            // CB_COMPONENTTYPE_MANUAL, or a stop with nothing left to play, ends the test. It
+            // clears the queue and all channel selections.
             if (m_PlayTestSoundOrder.Count == 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (int)GlobalClass.eTestSoundQueryStatus.AUDCLNT_ENDPOINT_PLAY_STATUS_STOPPED
-              || Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == -1)
+              || Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == GlobalClass.CB_COMPONENTTYPE_MANUAL)
             {
                 m_PlayTestSoundOrder.Clear();
                 m_IsPlaying = false;

@@ -110,10 +110,10 @@ namespace APO_CPL
             int ibRtn = 0;
             object oValue = null;
 
-            // Argument 256 means a full refresh: support flags, visibility and every check state
-            // are rebuilt. Any other non-null argument only re-reads the two encoding states and
-            // reselects the current rate and depth, without re-running the support checks.
-            if (arg2 != null && arg2.Equals(256))
+            // CB_EVENT_DEVICE_FORMAT means a full refresh: support flags, visibility and every
+            // check state are rebuilt. Any other non-null argument only re-reads the two encoding
+            // states and reselects the current rate and depth, without re-running the support checks.
+            if (arg2 != null && arg2.Equals(GlobalClass.CB_EVENT_DEVICE_FORMAT))
             {
                 FormatSupportCheck();
                 // The encoding-mode support probing here repeats what FormatSupportCheck just did.
@@ -127,7 +127,7 @@ namespace APO_CPL
                 m_DCanvasFrequency[1].Height = 0;
                 m_DCanvasFrequency[1].Width = 0;
                 m_DCanvasFrequency[1].Visibility = Visibility.Hidden;
-                if (ibRtn == 0)
+                if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     m_BtnDDL.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnDDL.IsEnabled.Equals(true))
@@ -136,7 +136,7 @@ namespace APO_CPL
                         m_DCanvasFrequency[1].Width = 150;
                         m_DCanvasFrequency[1].Visibility = Visibility.Visible;
                         ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
-                        if (ibRtn == 0)
+                        if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                         {
                             m_BtnDDL.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                         }
@@ -149,7 +149,7 @@ namespace APO_CPL
                 m_DCanvasFrequency[0].Height = 0;
                 m_DCanvasFrequency[0].Width = 0;
                 m_DCanvasFrequency[0].Visibility = Visibility.Hidden;
-                if (ibRtn == 0)
+                if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     m_BtnDTS.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnDTS.IsEnabled.Equals(true))
@@ -158,7 +158,7 @@ namespace APO_CPL
                         m_DCanvasFrequency[0].Width = 150;
                         m_DCanvasFrequency[0].Visibility = Visibility.Visible;
                         ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
-                        if (ibRtn == 0)
+                        if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                         {
                             m_BtnDTS.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                         }
@@ -204,7 +204,7 @@ namespace APO_CPL
                 if (m_BtnDDL.IsEnabled.Equals(true))
                 {
                     ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
-                    if (ibRtn == 0)
+                    if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                     {
                         m_BtnDDL.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     }
@@ -212,7 +212,7 @@ namespace APO_CPL
                 if (m_BtnDTS.IsEnabled.Equals(true))
                 {
                     ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
-                    if (ibRtn == 0)
+                    if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                     {
                         m_BtnDTS.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     }
@@ -397,7 +397,7 @@ namespace APO_CPL
             object oValue = null;
             bool formerOneIsChecked = false;
             ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
-            if (ibRtn == 0)
+            if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 formerOneIsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             }
@@ -427,7 +427,7 @@ namespace APO_CPL
             object oValue = null;
             bool formerOneIsChecked = false;
             ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
-            if (ibRtn == 0)
+            if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 formerOneIsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             }
@@ -464,7 +464,7 @@ namespace APO_CPL
             m_DCanvasFrequency[1].Height = 0;
             m_DCanvasFrequency[1].Width = 0;
             m_DCanvasFrequency[1].Visibility = Visibility.Hidden;
-            if (ibRtn == 0)
+            if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 m_BtnDDL.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 if (m_BtnDDL.IsEnabled.Equals(true))
@@ -481,7 +481,7 @@ namespace APO_CPL
             m_DCanvasFrequency[0].Height = 0;
             m_DCanvasFrequency[0].Width = 0;
             m_DCanvasFrequency[0].Visibility = Visibility.Hidden;
-            if (ibRtn == 0)
+            if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 m_BtnDTS.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 if (m_BtnDTS.IsEnabled.Equals(true))
@@ -586,7 +586,7 @@ namespace APO_CPL
                 Object[] index = (sArgs[iEnabledIndex].Equals("")) ? null : new Object[] { Convert.ChangeType(sArgs[iEnabledIndex], aType, GlobalClass.NumberFormatBy_enUS.NumberFormat) };
                 Object oValue = null;
                 int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[iEnabledIndex], null, ref oValue, vType);
-                if (ibRtn == 0)
+                if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     // Both sides go through Convert.ChangeType to the profile's value type, so a
                     // stored "48000" string and a boxed uint 48000 compare equal and no redundant
@@ -610,7 +610,7 @@ namespace APO_CPL
                     Object[] index = (sArgs[i].Equals("")) ? null : new Object[] { Convert.ChangeType(sArgs[i], aType, GlobalClass.NumberFormatBy_enUS.NumberFormat) };
                     Object oValue = null;
                     int ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, sName[i], null, ref oValue, vType);
-                    if (ibRtn == 0)
+                    if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                     {
                         if (!Convert.ChangeType(sValue[i], vType, GlobalClass.NumberFormatBy_enUS.NumberFormat).Equals(Convert.ChangeType(oValue, vType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))
                         {

@@ -234,9 +234,9 @@ namespace APO_CPL
                     break;
             }
 
-            // arg1 == 8 is treated as "the test sound finished". The sound is closed and
-            // m_IsPlaying is reset before deciding whether to play the next queued channel.
-            if (Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8)
+            // CB_COMPONENTTYPE_PLAYWAVE_COMPLETE is "the test sound finished". The sound is closed
+            // and m_IsPlaying is reset before deciding whether to play the next queued channel.
+            if (Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == GlobalClass.CB_COMPONENTTYPE_PLAYWAVE_COMPLETE)
             {
                 m_IsPlaying = false;
                 GlobalClass.ConfLib.CloseTestSound();
@@ -251,12 +251,12 @@ namespace APO_CPL
                 return;
             }
             
-            // Plays the next queued speaker when a notification with arg1 == 8 arrives while the
+            // Plays the next queued speaker when a PLAYWAVE_COMPLETE notification arrives while the
             // queue is non-empty, or when a button click has just set m_IsStartPlaying. && binds
             // tighter than ||, so m_IsStartPlaying alone is enough. The calls from the click
-            // handlers pass null, and Convert.ToInt32(null) returns 0, so they never match the 8
-            // test.
-            if (m_PlayTestSoundOrder.Count != 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8 || m_IsStartPlaying)
+            // handlers pass null, and Convert.ToInt32(null) returns 0, so they never match the
+            // PLAYWAVE_COMPLETE test.
+            if (m_PlayTestSoundOrder.Count != 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == GlobalClass.CB_COMPONENTTYPE_PLAYWAVE_COMPLETE || m_IsStartPlaying)
             {
                 m_IsStartPlaying = false;
                 // The queue is consumed from its end, which is why BtnSpeakerTest_Click adds masks
@@ -305,9 +305,9 @@ namespace APO_CPL
             else
             {
                 // Resets all speaker highlights once the queue has drained after the last sound
-                // ends, or when arg2 is -1. With null args Convert gives 0, so a click with an
-                // empty queue never reaches this reset.
-                if (m_PlayTestSoundOrder.Count == 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8 || Convert.ToInt32(arg2, GlobalClass.NumberFormatBy_enUS.NumberFormat) == -1)
+                // ends, or on CB_EVENT_UPDATE_BY_USER_CLICK. With null args Convert gives 0, so a
+                // click with an empty queue never reaches this reset.
+                if (m_PlayTestSoundOrder.Count == 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == GlobalClass.CB_COMPONENTTYPE_PLAYWAVE_COMPLETE || Convert.ToInt32(arg2, GlobalClass.NumberFormatBy_enUS.NumberFormat) == GlobalClass.CB_EVENT_UPDATE_BY_USER_CLICK)
                 {
                     m_PlayTestSoundOrder.Clear();
                     m_IsPlaying = false;
@@ -547,8 +547,8 @@ namespace APO_CPL
                 m_PlayTestSoundOrder.Add((UInt32)1);
             }
             m_IsStartPlaying = true;
-            // Null args make the arg1 == 8 test false, so only m_IsStartPlaying triggers the first
-            // sound. Later sounds follow from the end notifications.
+            // Null args make the PLAYWAVE_COMPLETE test false, so only m_IsStartPlaying triggers the
+            // first sound. Later sounds follow from the end notifications.
             GetUIValue(null, null);
         }
 
