@@ -243,7 +243,7 @@ namespace APO_CPL
             osConfLibInit osInit = (osConfLibInit)Marshal.GetDelegateForFunctionPointer(funcAddr, typeof(osConfLibInit));
             // The library is initialized before any other export is looked up, and a non-zero
             // result aborts loading.
-            int ret = (int)osInit();
+            int ret = osInit();
             if (ret != GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 // Issue: ConfLibInit fail
@@ -400,7 +400,7 @@ namespace APO_CPL
             {
                 // The native list is rebuilt first, and the per-flow counts and lookups below read
                 // from it.
-                err = (int)m_osCreateDeviceList();
+                err = m_osCreateDeviceList();
                 if (err != GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     return GlobalClass.ACL_ERROR_GENERAL;
@@ -409,11 +409,11 @@ namespace APO_CPL
                 // Flow 1 is listed before flow 0, so entries from flow 1 come first in deviceList.
                 for (int DeviceFlow = 1; DeviceFlow >= 0; DeviceFlow--)
                 {
-                    int size = (int)m_osGetDeviceCount(DeviceFlow);
+                    int size = m_osGetDeviceCount(DeviceFlow);
                     for (int Order = 0; Order < size; Order++)
                     {
                         tmp = IntPtr.Zero;
-                        err = (int)m_osGetDeviceById(DeviceFlow, Order, ref tmp);
+                        err = m_osGetDeviceById(DeviceFlow, Order, ref tmp);
                         if (err == GlobalClass.ACL_ERROR_NO_ERROR)
                         {
                             DEVICEINFO current = new DEVICEINFO();
@@ -460,7 +460,7 @@ namespace APO_CPL
             try
             {
 
-                err = (int)m_osPropertyControl(propertyValue.DeviceInfo,
+                err = m_osPropertyControl(propertyValue.DeviceInfo,
                     propertyValue.PropertyName, ref m_getValueBuffer,
                     ref m_getExtraBuffer, 0);
             }
@@ -530,7 +530,7 @@ namespace APO_CPL
                         byte[] tb = new byte[1];
                         // Boolean is written as a single byte, 0 or 1.
                         tb[0] = Convert.ToByte(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
-                        Marshal.Copy(tb, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(tb, 0, pointer, 1);
 
                         tb = null;
                         break;
@@ -541,7 +541,7 @@ namespace APO_CPL
                         // Unsigned values above the signed range keep their bits: they are widened,
                         // then cut to the element's width.
                         ts[0] = unchecked((short)Convert.ToInt32(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat));
-                        Marshal.Copy(ts, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(ts, 0, pointer, 1);
 
                         ts = null;
                         break;
@@ -550,14 +550,14 @@ namespace APO_CPL
                     case "UInt32":
                         int[] ti = new int[1];
                         ti[0] = unchecked((int)Convert.ToInt64(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat));
-                        Marshal.Copy(ti, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(ti, 0, pointer, 1);
 
                         ti = null;
                         break;
                     case "Single":
                         float[] tf = new float[1];
                         tf[0] = Convert.ToSingle(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
-                        Marshal.Copy(tf, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(tf, 0, pointer, 1);
 
                         tf = null;
                         break;
@@ -565,21 +565,21 @@ namespace APO_CPL
                     case "UInt64":
                         long[] tl = new long[1];
                         tl[0] = (T.Name == "UInt64") ? unchecked((long)(UInt64)ObjectList[curptr]) : Convert.ToInt64(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
-                        Marshal.Copy(tl, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(tl, 0, pointer, 1);
 
                         tl = null;
                         break;
                     case "Double":
                         double[] td = new double[1];
                         td[0] = Convert.ToDouble(ObjectList[curptr], GlobalClass.NumberFormatBy_enUS.NumberFormat);
-                        Marshal.Copy(td, 0, pointer, (int)(UInt32)1);
+                        Marshal.Copy(td, 0, pointer, 1);
 
                         td = null;
                         break;
                     case "String":
                         // Copies the characters plus a terminating NUL as UTF-16, matching the
                         // (Length + 1) * 2 bytes counted above.
-                        Marshal.Copy((((string)ObjectList[curptr]) + "\0").ToCharArray(), 0, pointer, (int)((UInt32)((string)ObjectList[curptr]).Length + (UInt32)1));
+                        Marshal.Copy((((string)ObjectList[curptr]) + "\0").ToCharArray(), 0, pointer, ((string)ObjectList[curptr]).Length + 1);
 
                         break;
                 }
@@ -622,7 +622,7 @@ namespace APO_CPL
                 {
                     // The write flag is 1. Native exceptions that reach managed code are reported
                     // as ACL_ERROR_SET_PROPERTY.
-                    err = (int)m_osPropertyControl(propertyValue.DeviceInfo,
+                    err = m_osPropertyControl(propertyValue.DeviceInfo,
                         propertyValue.PropertyName, ref m_setValueBuffer,
                         ref m_setExtraBuffer, 1);
                 }

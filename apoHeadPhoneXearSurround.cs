@@ -33,24 +33,23 @@ namespace APO_CPL
 
 		public override bool IsSupported(DEVICEINFO DevInfo)
 		{
-			uint num = 32u;
 			// Supported only when bit 0x20 is set in the DSP0 feature mask.
-			return (this.EndpointObject.m_FeatureSupportDSP0 & num) == num;
+			return (this.EndpointObject.m_FeatureSupportDSP0 & 32u) == 32u;
 		}
 
 		public override void GetUIValue(object arg1, object arg2)
 		{
 			object obj = null;
 			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[0].Name, null, ref obj, typeof(uint), 0u, true);
-			this.m_BtnEnableXearSurround.IsChecked = new bool?(Convert.ToBoolean(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat));
+			this.m_BtnEnableXearSurround.IsChecked = Convert.ToBoolean(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[1].Name, null, ref obj, typeof(uint), 1u, true);
 			// The stored value is used directly as an array index, so it must be 0 (speaker) or 1
 			// (headphone); any other value throws.
-			this.m_XearEffectSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = new bool?(true);
+			this.m_XearEffectSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
 			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[2].Name, null, ref obj, typeof(uint), 0u, true);
 			// The stored room size indexes a four-button array and must be 0 to 3, mapping L, M,
 			// S, A in that order.
-			this.m_RoomSizeSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = new bool?(true);
+			this.m_RoomSizeSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
 		}
 
 		public override void UnloadUI(object sender, RoutedEventArgs e)
@@ -101,10 +100,9 @@ namespace APO_CPL
 		private void BtnEnableXearSurround_Click(object sender, RoutedEventArgs e)
 		{
 			GlobalClass.SetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[0].Name, Convert.ToUInt32(this.m_BtnEnableXearSurround.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
-			bool? isChecked = this.m_BtnEnableXearSurround.IsChecked;
 			// Turning the effect on also forces the mode property back to headphone (1); turning
 			// it off leaves the mode untouched.
-			if (isChecked.GetValueOrDefault() && isChecked != null)
+			if (this.m_BtnEnableXearSurround.IsChecked == true)
 			{
 				GlobalClass.SetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[1].Name, Convert.ToUInt32(1, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
 			}

@@ -62,12 +62,12 @@ namespace APO_CPL
             m_PropertySet = new Dictionary<int, ISkinUIElement.ProfilePropertySet>();
             // Default 2 means a fresh profile starts in 2-channel mode. The value is UInt16, while
             // the option flags below are UInt32, and reads use the same types.
-            m_PropertySet.Add(0, new ISkinUIElement.ProfilePropertySet("DevChannelNumControl", "", typeof(UInt16), (Object)(UInt16)2, "", null));
-            m_PropertySet.Add(1, new ISkinUIElement.ProfilePropertySet("Enable_SwapSrBk_LFX", "", typeof(UInt32), (Object)(UInt32)0, "", null));
-            m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("Enable_SwapLfeCn_LFX", "", typeof(UInt32), (Object)(UInt32)0, "", null));
-            m_PropertySet.Add(3, new ISkinUIElement.ProfilePropertySet("Enable_Channel_COPY_LFX", "", typeof(UInt32), (Object)(UInt32)0, "", null));
-            m_PropertySet.Add(4, new ISkinUIElement.ProfilePropertySet("Enable_SMART_VOLUME_GFX", "", typeof(UInt32), (Object)(UInt32)0, "", null));
-            m_PropertySet.Add(5, new ISkinUIElement.ProfilePropertySet("EXControl", "", typeof(UInt32), (Object)(UInt32)0, "", null));
+            m_PropertySet.Add(0, new ISkinUIElement.ProfilePropertySet("DevChannelNumControl", "", typeof(UInt16), (UInt16)2, "", null));
+            m_PropertySet.Add(1, new ISkinUIElement.ProfilePropertySet("Enable_SwapSrBk_LFX", "", typeof(UInt32), (UInt32)0, "", null));
+            m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("Enable_SwapLfeCn_LFX", "", typeof(UInt32), (UInt32)0, "", null));
+            m_PropertySet.Add(3, new ISkinUIElement.ProfilePropertySet("Enable_Channel_COPY_LFX", "", typeof(UInt32), (UInt32)0, "", null));
+            m_PropertySet.Add(4, new ISkinUIElement.ProfilePropertySet("Enable_SMART_VOLUME_GFX", "", typeof(UInt32), (UInt32)0, "", null));
+            m_PropertySet.Add(5, new ISkinUIElement.ProfilePropertySet("EXControl", "", typeof(UInt32), (UInt32)0, "", null));
             
             m_IsPlaying = false;
             m_IsStoping = false;
@@ -100,11 +100,11 @@ namespace APO_CPL
             Boolean Enable_SwapSrBk_LFX, Enable_SwapLfeCn_LFX, Enable_Channel_COPY_LFX;
             UInt32 uint32_value;
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_SwapSrBk_LFX", null, ref value, typeof(UInt32), (Object)(UInt32)0, true);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_SwapSrBk_LFX", null, ref value, typeof(UInt32), (UInt32)0, true);
             Enable_SwapSrBk_LFX = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             m_SideBackSwap.IsChecked = Enable_SwapSrBk_LFX;
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_SwapLfeCn_LFX", null, ref value, typeof(UInt32), (Object)(UInt32)0, true);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_SwapLfeCn_LFX", null, ref value, typeof(UInt32), (UInt32)0, true);
             Enable_SwapLfeCn_LFX = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             m_WooferCenterSwap.IsChecked = Enable_SwapLfeCn_LFX;
 
@@ -114,7 +114,7 @@ namespace APO_CPL
             // the checkbox state is loaded.
             if ((EndpointObject.m_FeatureSupportDSP0 & 0x80u)!=0)
             {
-                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_Channel_COPY_LFX", null, ref value, typeof(UInt32), (Object)(UInt32)0, true);
+                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_Channel_COPY_LFX", null, ref value, typeof(UInt32), (UInt32)0, true);
                 Enable_Channel_COPY_LFX = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 m_ChannelCopy.IsChecked = Enable_Channel_COPY_LFX;
 
@@ -131,7 +131,7 @@ namespace APO_CPL
 
             uint32_value = 2;
             //DevChannelNumControl: 用來判斷目前使用者設定的Channel，為0:Headphone, 2:2Ch, 4:4Ch, 6:6Ch, 8:8Ch
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref value, typeof(UInt16), (Object)(UInt16)2, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref value, typeof(UInt16), (UInt16)2, false);
             // DevChannelNumControl holds 0 for headphone, or 2, 4, 6, 8 for the speaker count. Any
             // other stored value matches no case below, leaving the full speaker view with all
             // option rows hidden and no radio button checked.
@@ -342,7 +342,7 @@ namespace APO_CPL
             }
             // The argument array is channels, bits per sample, sample rate. Only the channel count
             // varies between the four queries.
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), (Object)(int)0, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), 0, false);
             retV = Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if (retV == 1)
             {//Suppport
@@ -356,7 +356,7 @@ namespace APO_CPL
                 m_Channels2.IsEnabled = false;
             }
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)4, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), (Object)(int)0, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)4, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), 0, false);
             retV = Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if (retV == 1)
             {//Suppport
@@ -370,7 +370,7 @@ namespace APO_CPL
                 m_Channels4.IsEnabled = false;
             }
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)6, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), (Object)(int)0, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)6, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), 0, false);
             retV = Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if (retV == 1)
             {//Suppport
@@ -384,7 +384,7 @@ namespace APO_CPL
                 m_Channels6.IsEnabled = false;
             }
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)8, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), (Object)(int)0, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)8, (UInt16)16, (UInt32)44100 }, ref value, typeof(int), 0, false);
             retV = Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if (retV == 1)
             {//Suppport
@@ -476,14 +476,14 @@ namespace APO_CPL
             UInt16 storageValue = 2, radiobuttonValue = 2;
 
             //DevChannelNumControl: 用來判斷目前使用者設定的Channel，為0:Headphone, 2:2Ch, 4:4Ch, 6:6Ch, 8:8Ch
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref value, typeof(UInt16), (Object)(UInt16)2, false);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref value, typeof(UInt16), (UInt16)2, false);
             storageValue = Convert.ToUInt16(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             //Channel number
             radiobuttonValue = Convert.ToUInt16(item.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             if (storageValue != radiobuttonValue)
-                GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", (Object)radiobuttonValue, null);
+                GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", radiobuttonValue, null);
 
             // The cached count must track the selection because BtnSpeakerTest_Click builds its
             // queue from it.
@@ -492,17 +492,17 @@ namespace APO_CPL
 
         private void DelayCenter_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_C", (Object)Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_C", Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         private void DelayBack_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_B", (Object)Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_B", Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         private void DelaySide_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_S", (Object)Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "SpeakerDelay_S", Convert.ToUInt32(e.NewValue, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         /// <summary>
@@ -556,17 +556,17 @@ namespace APO_CPL
         {
             // The nullable IsChecked converts to 1 or 0. A null, indeterminate state would become
             // 0.
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_SwapSrBk_LFX", (Object)Convert.ToUInt32(m_SideBackSwap.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_SwapSrBk_LFX", Convert.ToUInt32(m_SideBackSwap.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         private void WooferCenterSwap_Click(Object sender, RoutedEventArgs e)
         {
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_SwapLfeCn_LFX", (Object)Convert.ToUInt32(m_WooferCenterSwap.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_SwapLfeCn_LFX", Convert.ToUInt32(m_WooferCenterSwap.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         private void ChannelCopy_Click(Object sender, RoutedEventArgs e)
         {
-            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_Channel_COPY_LFX", (Object)Convert.ToUInt32(m_ChannelCopy.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
+            GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "Enable_Channel_COPY_LFX", Convert.ToUInt32(m_ChannelCopy.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
         /// <summary>
