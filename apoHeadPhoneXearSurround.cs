@@ -39,17 +39,17 @@ namespace APO_CPL
 
 		public override void GetUIValue(object arg1, object arg2)
 		{
-			object obj = null;
-			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[0].Name, null, ref obj, typeof(uint), 0u, true);
-			this.m_BtnEnableXearSurround.IsChecked = Convert.ToBoolean(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
-			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[1].Name, null, ref obj, typeof(uint), 1u, true);
+			object value = null;
+			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[0].Name, null, ref value, typeof(uint), 0u, true);
+			this.m_BtnEnableXearSurround.IsChecked = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[1].Name, null, ref value, typeof(uint), 1u, true);
 			// The stored value is used directly as an array index, so it must be 0 (speaker) or 1
 			// (headphone); any other value throws.
-			this.m_XearEffectSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
-			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[2].Name, null, ref obj, typeof(uint), 0u, true);
+			this.m_XearEffectSelector[Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
+			GlobalClass.GetPropertyValue(this.EndpointObject.DevInfo, base.m_PropertySet[2].Name, null, ref value, typeof(uint), 0u, true);
 			// The stored room size indexes a four-button array and must be 0 to 3, mapping L, M,
 			// S, A in that order.
-			this.m_RoomSizeSelector[Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
+			this.m_RoomSizeSelector[Convert.ToInt32(value, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
 		}
 
 		public override void UnloadUI(object sender, RoutedEventArgs e)

@@ -18,7 +18,7 @@ namespace APO_CPL
         private RadioButton m_BtnDTS;
         private Image[] m_IMGBits;
         private Canvas[] m_CanvasFrequency;
-        private Canvas[] m_DCanvasFrequency;
+        private Canvas[] m_CanvasEncodingMode;
         private Canvas[] m_CanvasBitDepth;
 
         private string m_BTN ="";
@@ -26,7 +26,7 @@ namespace APO_CPL
         private Dictionary<int, string> m_FrequencyUIControlName;
         private Dictionary<int, string> m_BitDepthUIControlName;
         private Dictionary<int, string> m_PanelFrequencyName;
-        private Dictionary<int, string> m_DPanelFrequencyName;
+        private Dictionary<int, string> m_PanelEncodingModeName;
         private Dictionary<int, string> m_PanelBitDepthName;
         private Dictionary<int, string> m_IMGBitDepthName;
         private Dictionary<uint, int> m_FrequencyValueIndex;
@@ -73,9 +73,9 @@ namespace APO_CPL
             m_PanelBitDepthName.Add(0, "Canvas_Bits16");
             m_PanelBitDepthName.Add(1, "Canvas_Bits24");
 
-            m_DPanelFrequencyName = new Dictionary<int, string>();
-            m_DPanelFrequencyName.Add(0, "Canvas_BtnDTS");
-            m_DPanelFrequencyName.Add(1, "Canvas_BtnDDL");
+            m_PanelEncodingModeName = new Dictionary<int, string>();
+            m_PanelEncodingModeName.Add(0, "Canvas_BtnDTS");
+            m_PanelEncodingModeName.Add(1, "Canvas_BtnDDL");
 
             m_IMGBitDepthName = new Dictionary<int, string>();
             m_IMGBitDepthName.Add(0, "IMG16");
@@ -84,7 +84,7 @@ namespace APO_CPL
             m_BtnBitDepth = new RadioButton[m_BitDepthUIControlName.Count];
             m_CanvasFrequency = new Canvas[m_PanelFrequencyName.Count];
 
-            m_DCanvasFrequency = new Canvas[m_DPanelFrequencyName.Count];
+            m_CanvasEncodingMode = new Canvas[m_PanelEncodingModeName.Count];
             m_CanvasBitDepth = new Canvas[m_PanelBitDepthName.Count];
 
             m_IMGBits = new Image[m_IMGBitDepthName.Count];
@@ -122,19 +122,19 @@ namespace APO_CPL
                 ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, ref oValue, typeof(UInt32));
                 m_BtnDDL.IsEnabled = false;
                 m_BtnDDL.IsChecked = false;
-                // Index 1 of m_DCanvasFrequency is the Dolby Digital Live canvas and index 0 is
-                // the DTS one, following the order in m_DPanelFrequencyName.
-                m_DCanvasFrequency[1].Height = 0;
-                m_DCanvasFrequency[1].Width = 0;
-                m_DCanvasFrequency[1].Visibility = Visibility.Hidden;
+                // Index 1 of m_CanvasEncodingMode is the Dolby Digital Live canvas and index 0 is
+                // the DTS one, following the order in m_PanelEncodingModeName.
+                m_CanvasEncodingMode[1].Height = 0;
+                m_CanvasEncodingMode[1].Width = 0;
+                m_CanvasEncodingMode[1].Visibility = Visibility.Hidden;
                 if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     m_BtnDDL.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnDDL.IsEnabled.Equals(true))
                     {
-                        m_DCanvasFrequency[1].Height = 25;
-                        m_DCanvasFrequency[1].Width = 150;
-                        m_DCanvasFrequency[1].Visibility = Visibility.Visible;
+                        m_CanvasEncodingMode[1].Height = 25;
+                        m_CanvasEncodingMode[1].Width = 150;
+                        m_CanvasEncodingMode[1].Visibility = Visibility.Visible;
                         ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DolbyDigitalLiveControl", null, ref oValue, typeof(UInt32));
                         if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                         {
@@ -146,17 +146,17 @@ namespace APO_CPL
                 ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, ref oValue, typeof(UInt32));
                 m_BtnDTS.IsEnabled = false;
                 m_BtnDTS.IsChecked = false;
-                m_DCanvasFrequency[0].Height = 0;
-                m_DCanvasFrequency[0].Width = 0;
-                m_DCanvasFrequency[0].Visibility = Visibility.Hidden;
+                m_CanvasEncodingMode[0].Height = 0;
+                m_CanvasEncodingMode[0].Width = 0;
+                m_CanvasEncodingMode[0].Visibility = Visibility.Hidden;
                 if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                 {
                     m_BtnDTS.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnDTS.IsEnabled.Equals(true))
                     {
-                        m_DCanvasFrequency[0].Height = 25;
-                        m_DCanvasFrequency[0].Width = 150;
-                        m_DCanvasFrequency[0].Visibility = Visibility.Visible;
+                        m_CanvasEncodingMode[0].Height = 25;
+                        m_CanvasEncodingMode[0].Width = 150;
+                        m_CanvasEncodingMode[0].Visibility = Visibility.Visible;
                         ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DTSInteractiveControl", null, ref oValue, typeof(UInt32));
                         if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
                         {
@@ -351,9 +351,9 @@ namespace APO_CPL
             {
                 m_CanvasBitDepth[i] = null;
             }
-            for (int n = 0; n < m_DCanvasFrequency.Length; n++)
+            for (int n = 0; n < m_CanvasEncodingMode.Length; n++)
             {
-                m_DCanvasFrequency[n] = null;
+                m_CanvasEncodingMode[n] = null;
             }
 
             m_BtnDDL.Click -= BtnDDL_Click;
@@ -461,34 +461,34 @@ namespace APO_CPL
             ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDolbyDigitalLive", null, ref oValue, typeof(UInt32));
             m_BtnDDL.IsEnabled = false;
             m_BtnDDL.IsChecked = false;
-            m_DCanvasFrequency[1].Height = 0;
-            m_DCanvasFrequency[1].Width = 0;
-            m_DCanvasFrequency[1].Visibility = Visibility.Hidden;
+            m_CanvasEncodingMode[1].Height = 0;
+            m_CanvasEncodingMode[1].Width = 0;
+            m_CanvasEncodingMode[1].Visibility = Visibility.Hidden;
             if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 m_BtnDDL.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 if (m_BtnDDL.IsEnabled.Equals(true))
                 {
-                    m_DCanvasFrequency[1].Height = 25;
-                    m_DCanvasFrequency[1].Width = 150;
-                    m_DCanvasFrequency[1].Visibility = Visibility.Visible;
+                    m_CanvasEncodingMode[1].Height = 25;
+                    m_CanvasEncodingMode[1].Width = 150;
+                    m_CanvasEncodingMode[1].Visibility = Visibility.Visible;
                 }
             }
 
             ibRtn = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportDTSInteractive", null, ref oValue, typeof(UInt32));
             m_BtnDTS.IsEnabled = false;
             m_BtnDTS.IsChecked = false;
-            m_DCanvasFrequency[0].Height = 0;
-            m_DCanvasFrequency[0].Width = 0;
-            m_DCanvasFrequency[0].Visibility = Visibility.Hidden;
+            m_CanvasEncodingMode[0].Height = 0;
+            m_CanvasEncodingMode[0].Width = 0;
+            m_CanvasEncodingMode[0].Visibility = Visibility.Hidden;
             if (ibRtn == GlobalClass.ACL_ERROR_NO_ERROR)
             {
                 m_BtnDTS.IsEnabled = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 if (m_BtnDTS.IsEnabled.Equals(true))
                 {
-                    m_DCanvasFrequency[0].Height = 25;
-                    m_DCanvasFrequency[0].Width = 150;
-                    m_DCanvasFrequency[0].Visibility = Visibility.Visible;
+                    m_CanvasEncodingMode[0].Height = 25;
+                    m_CanvasEncodingMode[0].Width = 150;
+                    m_CanvasEncodingMode[0].Visibility = Visibility.Visible;
                 }
             }
             if (!m_FrequencyValueIndex.ContainsKey(EndpointObject.m_SampleRate) || !m_BitDepthValueIndex.ContainsKey(EndpointObject.m_BitDepth))
@@ -509,9 +509,9 @@ namespace APO_CPL
             for (int i = 0; i < m_BitDepthUIControlName.Count; i++)
             {
                 m_CanvasBitDepth[i] = (Canvas)m_UI.FindName(m_PanelBitDepthName[i]);//跟隨按鈕 顯示和 隱藏 Canvas 
-                // m_DCanvasFrequency is filled inside the bit-depth loop, which only works because
+                // m_CanvasEncodingMode is filled inside the bit-depth loop, which only works because
                 // both tables have exactly two entries; changing either count breaks this.
-                m_DCanvasFrequency[i] = (Canvas)m_UI.FindName(m_DPanelFrequencyName[i]);
+                m_CanvasEncodingMode[i] = (Canvas)m_UI.FindName(m_PanelEncodingModeName[i]);
                 m_BtnBitDepth[i] = (RadioButton)m_UI.FindName(m_BitDepthUIControlName[i]);
                 m_BtnBitDepth[i].Click += BitDepth_Click;
                 m_IMGBits[i] = (Image)m_UI.FindName(m_IMGBitDepthName[i]);

@@ -98,7 +98,7 @@ namespace APO_CPL
         {
             Object value = null;
             Boolean Enable_SwapSrBk_LFX, Enable_SwapLfeCn_LFX, Enable_Channel_COPY_LFX;
-            UInt32 uint32_value;
+            UInt32 channelNumber;
 
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "Enable_SwapSrBk_LFX", null, ref value, typeof(UInt32), (UInt32)0, true);
             Enable_SwapSrBk_LFX = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -129,13 +129,12 @@ namespace APO_CPL
                 m_Canvas_All[4].Visibility = Visibility.Hidden;
             }
 
-            uint32_value = 2;
             //DevChannelNumControl: 用來判斷目前使用者設定的Channel，為0:Headphone, 2:2Ch, 4:4Ch, 6:6Ch, 8:8Ch
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref value, typeof(UInt16), (UInt16)2, false);
             // DevChannelNumControl holds 0 for headphone, or 2, 4, 6, 8 for the speaker count. Any
             // other stored value matches no case below, leaving the full speaker view with all
             // option rows hidden and no radio button checked.
-            uint32_value = Convert.ToUInt16(value,GlobalClass.NumberFormatBy_enUS.NumberFormat);
+            channelNumber = Convert.ToUInt16(value,GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             // All three options start disabled and all of their canvases collapsed. Each switch
             // case then re-enables only what that channel count allows: 4 adds copy, 6 adds
@@ -143,7 +142,7 @@ namespace APO_CPL
             m_ChannelCopy.IsEnabled = false;
             m_SideBackSwap.IsEnabled = false;
             m_WooferCenterSwap.IsEnabled = false;
-            m_ChannelNumber = uint32_value;
+            m_ChannelNumber = channelNumber;
 
             m_SpeakerTestView.Visibility = Visibility.Visible;
             m_HeadphoneTestView.Visibility = Visibility.Hidden;
@@ -168,7 +167,7 @@ namespace APO_CPL
             m_Canvas_All[6].Height = 0;
             m_Canvas_All[6].Visibility = Visibility.Hidden;
 
-            switch (uint32_value)
+            switch (channelNumber)
             {
                 // Headphone mode swaps the speaker diagram for the headphone view. The m_HeadPhone
                 // radio button is never checked here and has no click handler wired.
