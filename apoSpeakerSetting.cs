@@ -108,7 +108,7 @@ namespace APO_CPL
             Enable_SwapLfeCn_LFX = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             m_WooferCenterSwap.IsChecked = Enable_SwapLfeCn_LFX;
 
-            // Bit 0x80 of m_FeatureSupportDSP0 gates the channel-copy row. Lines 148-150 later
+            // Bit 0x80 of m_FeatureSupportDSP0 gates the channel-copy row. The lines below later
             // collapse canvas 4 unconditionally, and only the 4/6/8-channel cases re-show it. So
             // the row's final state follows the channel count, while this bit only decides whether
             // the checkbox state is loaded.
